@@ -124,6 +124,7 @@ public class JobTests
         Play("click ResetStatsButton");
         Assert.Equal(("0", Color.black, "0.00"), (Field("HouseFood").text, Field("HouseFood").textComponent.color, Text("FoodValue")));
         Assert.Equal(2, Def("House").stats.livability);
+        // The reset copies the defaults: changing the stats leaves them alone.
         Def("House").stats.climateAction = 0;
         Assert.Equal(-1, Def("House").defaultStats.climateAction);
     }
