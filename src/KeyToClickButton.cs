@@ -25,10 +25,8 @@ public class KeyToClickButton : MonoBehaviour
         if (button == null)
             return;
 
-        if (Input.GetKeyDown(triggerKey))
+        if (Input.GetKeyDown(triggerKey) && button.interactable)
         {
-            // Invoking onClick directly runs the listeners even when the button is not
-            // interactable.
             button.onClick.Invoke();
         }
     }
